@@ -1,0 +1,5 @@
+namespace KeyBoardTestUtility.ViewModels;
+
+public class KeyViewModel
+{
+}
