@@ -59,20 +59,20 @@ public sealed partial class KeyPage : Page
     {
         // The name must equal an x:Name in KeyPage.xaml, e.g. "VKCODE_13" or "VKCODE_13_EX" for
         // the two Enter keys. An unmatched or null sender changes nothing.
-        Button? btn_ = FindChild<Button>(KeyBoard, "VKCODE_" + sender?.ToString());
-        if (btn_ != null)
+        Button? button = FindChild<Button>(KeyBoard, "VKCODE_" + sender?.ToString());
+        if (button != null)
         {
             // Released keys keep the accent colour instead of reverting, so every tested key stays
             // marked until Clear.
-            btn_.Background = new Microsoft.UI.Xaml.Media.SolidColorBrush((Windows.UI.Color)Resources["SystemAccentColor"]);
+            button.Background = new Microsoft.UI.Xaml.Media.SolidColorBrush((Windows.UI.Color)Resources["SystemAccentColor"]);
         }
     }
     private void OnKeyDown(object sender, KeyboardHockHelpers.KeyPressedEventArgs e)
     {
-        Button? btn_ = FindChild<Button>(KeyBoard, "VKCODE_" + sender?.ToString());
-        if (btn_ != null)
+        Button? button = FindChild<Button>(KeyBoard, "VKCODE_" + sender?.ToString());
+        if (button != null)
         {
-            btn_.Background = new Microsoft.UI.Xaml.Media.SolidColorBrush((Windows.UI.Color)Resources["SystemAccentColorDark2"]);
+            button.Background = new Microsoft.UI.Xaml.Media.SolidColorBrush((Windows.UI.Color)Resources["SystemAccentColorDark2"]);
         }
     }    
     /// <summary>
