@@ -48,8 +48,7 @@ public sealed partial class KeyPage : Page
             // Subclasses match too, and matched buttons are still searched for children.
             if ((current.GetType().Equals(typeof(T))) || (current.GetType().GetTypeInfo().IsSubclassOf(typeof(T))))
             {
-                T asType = (T)current;
-                results.Add(asType);
+                results.Add((T)current);
             }
             FindAllChildren(results, current);
         }
@@ -85,9 +84,9 @@ public sealed partial class KeyPage : Page
             Microsoft.UI.Xaml.DependencyObject? child = Microsoft.UI.Xaml.Media.VisualTreeHelper.GetChild(obj, i);
             if (child is not null)
             {
-                if (child is T && (child as T)!.Name.Equals(name))
+                if (child is T element && element.Name.Equals(name))
                 {
-                    return (T?)child;
+                    return element;
                 }
             }
 
